@@ -147,7 +147,8 @@ public class GameManager : MonoBehaviour
         switch (SceneManager.GetActiveScene().name.Substring(0, SceneManager.GetActiveScene().name.Length - 4))
         {
             case "Tornado Mode":
-                if (PlayerPrefs.GetInt("Drunk Viking Tornado") == 0)
+                // Only 1 is owned and in use: an item not bought (0) or switched off (2) stays off.
+                if (PlayerPrefs.GetInt("Drunk Viking Tornado") != 1)
                 {
                     GameObject.Find("DrunkBot Right").SetActive(false);
                     GameObject.Find("DrunkBot Left").SetActive(false);
@@ -208,7 +209,7 @@ public class GameManager : MonoBehaviour
                 }
                 break;
             case "Trap Mode":
-                if (PlayerPrefs.GetInt("Club Trap") == 0)
+                if (PlayerPrefs.GetInt("Club Trap") != 1)
                 {
                     GameObject.Find("PowerUp").SetActive(false);
                 }

@@ -148,9 +148,9 @@ public class NetworkGameManagerScript : Photon.MonoBehaviour
         {
                 case "Tornado Mode":
                 {
-                    // Shop purchases are stored as PlayerPrefs ints; a missing key reads as 0, so
-                    // an unbought option stays off.
-                    if (PlayerPrefs.GetInt("Drunk Viking Tornado") == 0)
+                    // Shop purchases are stored as PlayerPrefs ints, and only 1 is owned and in use;
+                    // a missing key reads as 0, so an unbought or switched-off option stays off.
+                    if (PlayerPrefs.GetInt("Drunk Viking Tornado") != 1)
                     {
                         GameObject.Find("DrunkBot Right").SetActive(false);
                         GameObject.Find("DrunkBot Left").SetActive(false);
@@ -239,7 +239,7 @@ public class NetworkGameManagerScript : Photon.MonoBehaviour
                 }
                 case "Trap Mode":
                 {
-                    if (PlayerPrefs.GetInt("Club Trap") == 0)
+                    if (PlayerPrefs.GetInt("Club Trap") != 1)
                     {
                         GameObject.Find("PowerUp").SetActive(false);
                     }
