@@ -120,7 +120,7 @@ public static class Scenes
             script._snowballFX = Add("Snow FX", player, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
             script._bloodFX = Add("Blood FX", player, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
             Add("Normal Snowball", snowball, typeof(SphereCollider));
-            Add("Prickly Snowball", snowball, typeof(SphereCollider));
+            Add("Prickly Snowball", snowball);
         }
     }
 
