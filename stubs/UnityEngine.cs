@@ -239,7 +239,7 @@ namespace UnityEngine
         public static float unscaledTime { get; internal set; }
     }
 
-    public enum ShadowProjection { CloseFit, StableFit }
+    public enum ShadowProjection { CloseFit }
 
     public static class QualitySettings
     {
@@ -276,16 +276,15 @@ namespace UnityEngine
         public Material sharedMaterial;
     }
 
-    public enum ForceMode { Force, Impulse }
+    public enum ForceMode { Impulse }
 
     public class Rigidbody : Component
     {
         public Vector3 velocity;
         public bool isKinematic;
-        public float mass = 1f;
 
-        /// <summary>Only impulses are given here: the velocity changes at once by force / mass.</summary>
-        public void AddForce(Vector3 force, ForceMode mode) => velocity = velocity + force * (1 / mass);
+        /// <summary>An impulse on a body of mass 1: the velocity changes at once by the force.</summary>
+        public void AddForce(Vector3 force, ForceMode mode) => velocity = velocity + force;
     }
 
     public class SphereCollider : Behaviour { }
