@@ -96,8 +96,7 @@ public class ShopManager : MonoBehaviour
     public void OnModeSelectorPressed(int btnID)
     {
         _audioSource.PlayOneShot(_clips[2]);
-        bool nameBool = (btnID == 0) ? false : true;
-        _currentItemMode = (nameBool) ? _currentItemMode + 1 : _currentItemMode - 1;
+        _currentItemMode = btnID != 0 ? _currentItemMode + 1 : _currentItemMode - 1;
         // The wrap uses the length of the mode-name list, but only modes 0 to 4 have a case below;
         // with more names, the extra modes keep the previous item.
         if (_currentItemMode > _menuManager._playModeNames.Length - 1)
@@ -177,10 +176,9 @@ public class ShopManager : MonoBehaviour
     public void OnItemSelectorPressed(int btnID)
     {
         _audioSource.PlayOneShot(_clips[2]);
-        bool nameBool = (btnID == 0) ? false : true;
         // This can go to -1 or to the array length; each case below wraps it back into range
         // before indexing.
-        _currentItem = (nameBool) ? _currentItem + 1 : _currentItem - 1;
+        _currentItem = btnID != 0 ? _currentItem + 1 : _currentItem - 1;
 
         if (_currentActiveItem != null)
         {
