@@ -143,8 +143,7 @@ public class NetworkGameManagerScript : Photon.MonoBehaviour
         var activeSceneName = SceneManager.GetActiveScene().name;
         // Drops the last four characters of the scene name, so "Sword Mode" matches any scene
         // named that plus a four-character suffix; a name shorter than four throws.
-        var chopedSceneName = activeSceneName.Substring(0, activeSceneName.Length-4);
-        switch (chopedSceneName)
+        switch (activeSceneName.Substring(0, activeSceneName.Length-4))
         {
                 case "Tornado Mode":
                 {
