@@ -79,15 +79,15 @@ public class SnowballScript : MonoBehaviour
                 _audioSource.PlayOneShot(_clips[2]);
                 // 100 is a cap: bones farther than 100 units are never picked.
                 float shortestDistance = 100f;
-                Transform spineTransform = _playWithAi ? _AI_ControllerScript.transform.Find("Root") : _enemyScript.transform.Find("Root");
-                foreach (Transform child in spineTransform.GetComponentsInChildren<Transform>())
+                Transform rootTransform = _playWithAi ? _AI_ControllerScript.transform.Find("Root") : _enemyScript.transform.Find("Root");
+                foreach (Transform child in rootTransform.GetComponentsInChildren<Transform>())
                 {
                     if (Vector3.Distance(child.position, transform.position) < shortestDistance)
                     {
                         shortestDistance = Vector3.Distance(child.position, transform.position);
                         // Reparenting at each closer bone leaves the snowball under the nearest
                         // one, so it follows the ragdoll.
-                        transform.parent = child.transform;
+                        transform.parent = child;
                     }
                 }
                 
@@ -128,13 +128,13 @@ public class SnowballScript : MonoBehaviour
                 float shortestDistance = 100f;
                 // Environment ragdolls are assumed to keep their bones under "Character/Root" next
                 // to the PuppetMaster object.
-                Transform spineTransform =collision.gameObject.GetComponentInParent<PuppetMaster>().transform.parent.transform.Find("Character/Root");
-                foreach (Transform child in spineTransform.GetComponentsInChildren<Transform>())
+                Transform rootTransform =collision.gameObject.GetComponentInParent<PuppetMaster>().transform.parent.Find("Character/Root");
+                foreach (Transform child in rootTransform.GetComponentsInChildren<Transform>())
                 {
                     if (Vector3.Distance(child.position, transform.position) < shortestDistance)
                     {
                         shortestDistance = Vector3.Distance(child.position, transform.position);
-                        transform.parent = child.transform;
+                        transform.parent = child;
                     }
                 }
                 
